@@ -1,0 +1,28 @@
+using System;
+using System.Linq;
+using Obravel.ByteParser;
+using Obravel.ByteParser.DataTypes;
+using Obravel.Protocol.DataTransferObjects;
+
+namespace Obravel.Serializer
+{
+    public class SerializeLibrary : BaseLibrary
+    {
+        public static bool TryCreateType(Type type, out BaseDataType baseDataType)
+        {
+            // Any type that is or implements IBaseDTO gets an IBaseDTODataType closed over that
+            // exact type; other types return false so other handlers can try.
+            if (type == typeof(IBaseDTO) || type.GetInterfaces().ToList().Contains(typeof(IBaseDTO)))
+            {
+                var types = new Type[] { type };
+                var gType = typeof(IBaseDTODataType<>).MakeGenericType(types);
+                // Activator needs the public parameterless constructor, which the new() constraint
+                // on T makes sure exists.
+                baseDataType = (BaseDataType)Activator.CreateInstance(gType);
+                return true;
+            }
+            baseDataType = null;
+            return false;
+        }
+    }
+}
