@@ -33,17 +33,15 @@ namespace Obravel.Serializer
                 var bits = ReadMask(reader);
                 for (int i = 0; i < properties.Count; i++)
                 {
-                    // Bits are indexed by Order, not position, so this assumes Order values run
-                    // 0..n-1 without gaps; a member whose bit is clear is left as new T() built
-                    // it.
-                    if (i >= bits.Count || bits[properties[i].AttributeT.Order] == false)
+                    // A member whose bit is clear is left as new T() built it.
+                    if (i >= bits.Count || bits[i] == false)
                     {
                         if (properties[i].AttributeT.IsRequired == true)
                             throw new Exception(string.Format("Property {0} must have a value.", properties[i].PropertyInfo.Name));
                         continue;
                     }
                     var dataType = properties[i].PropertyInfo.PropertyType;
-                    var objectValue = Methods.ToObject(dataType, reader);
+                    var objectValue = ByteParser.Methods.ToObject(dataType, reader);
                     properties[i].SetValue(obj, objectValue);
                 }
             }
@@ -138,11 +136,13 @@ namespace Obravel.Serializer
             bool ok = true;
             BitArray mask = null;
             int index = 0;
+            int bytesRead = 0;
             while (ok == true)
             {
                 // Reads one byte at a time until the clear stop bit shows up; the rest of that
                 // byte already holds the first flags.
                 var bits = new BitArray(reader.ReadBytes(1));
+                bytesRead++;
                 for (int i = 0; i < bits.Count; i++)
                 {
                     if (bits[i] == true)
@@ -150,10 +150,9 @@ namespace Obravel.Serializer
                     else
                     {
                         ok = false;
-                        // Sizes the mask to the flag bits left after prefix and stop bit. For 1
-                        // extra byte: 8 - 2 = 6 bits in the first byte plus 8, giving 14.
-                        var modulo = 8 - ((unevenByte + 1) % 8);
-                        mask = new BitArray((unevenByte * 8) + modulo);
+                        // Sizes the mask to the flag bits left after prefix and stop bit, 7 for
+                        // every byte. For 1 extra byte: 16 - 2, giving 14.
+                        mask = new BitArray(7 * (unevenByte + 1));
                         i++;
                         for (; i < bits.Count; i++)
                             mask[index++] = bits[i];
@@ -163,7 +162,7 @@ namespace Obravel.Serializer
             }
             if (unevenByte > 0)
             {
-                var unEvenBits = new BitArray(reader.ReadBytes(unevenByte));
+                var unEvenBits = new BitArray(reader.ReadBytes(unevenByte + 1 - bytesRead));
                 // The extra bytes must exactly fill the rest of the mask; any mismatch means a bad
                 // prefix.
                 if (unEvenBits.Length != mask.Length - index)

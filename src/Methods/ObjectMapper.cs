@@ -52,5 +52,14 @@ namespace Obravel.Serializer.Methods
             return dto;
         }
 
+        private static void SetObjectFromDictionary(Dictionary<byte, object> data, object dto)
+        {
+            foreach (var prop in dto.GetType().GetCachedProperties<DataMemberAttribute>())
+            {
+                object value;
+                if (data.TryGetValue(byte.Parse(prop.AttributeT.Name), out value))
+                    prop.SetValue(dto, value);
+            }
+        }
     }
 }
