@@ -16,7 +16,7 @@ namespace Obravel.Extentions
         /// </summary>
         public static List<CachedProperty<TAttribute>> GetCachedProperties<TAttribute>(this Type type) where TAttribute : Attribute
         {
-            return (List<CachedProperty<TAttribute>>)cache.GetOrAdd(Tuple.Create(type, typeof(TAttribute)), key => type.GetProperties()
+            return (List<CachedProperty<TAttribute>>)cache.GetOrAdd(Tuple.Create(type, typeof(TAttribute)), key => key.Item1.GetProperties()
                 .Select(x => new CachedProperty<TAttribute>(x, x.GetCustomAttribute<TAttribute>()))
                 .Where(x => x.AttributeT != null)
                 .ToList());
