@@ -27,10 +27,11 @@ namespace Obravel.Serializer
             // Members are taken in ascending Order here and in WriteData, so the mask bit
             // positions line up with the values read.
             var properties = type.GetCachedProperties<DataMemberAttribute>();
+            // WriteData writes a mask even for a DTO with no members, so it is always read.
+            var bits = ReadMask(reader);
             if (properties != null && properties.Count > 0)
             {
                 properties = properties.OrderBy(x => x.AttributeT.Order).ToList();
-                var bits = ReadMask(reader);
                 for (int i = 0; i < properties.Count; i++)
                 {
                     // A member whose bit is clear is left as new T() built it.
@@ -141,7 +142,7 @@ namespace Obravel.Serializer
             {
                 // Reads one byte at a time until the clear stop bit shows up; the rest of that
                 // byte already holds the first flags.
-                var bits = new BitArray(reader.ReadBytes(1));
+                var bits = new BitArray(new byte[] { reader.ReadByte() });
                 bytesRead++;
                 for (int i = 0; i < bits.Count; i++)
                 {

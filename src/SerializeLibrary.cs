@@ -10,9 +10,10 @@ namespace Obravel.Serializer
     {
         public static bool TryCreateType(Type type, out BaseDataType baseDataType)
         {
-            // Any type that is or implements IBaseDTO gets an IBaseDTODataType closed over that
-            // exact type; other types return false so other handlers can try.
-            if (type == typeof(IBaseDTO) || type.GetInterfaces().ToList().Contains(typeof(IBaseDTO)))
+            // Any concrete type that implements IBaseDTO gets an IBaseDTODataType closed over that
+            // exact type; other types, the interface itself and abstract classes among them, return
+            // false so other handlers can try.
+            if (type.IsAbstract == false && (type == typeof(IBaseDTO) || type.GetInterfaces().ToList().Contains(typeof(IBaseDTO))))
             {
                 var types = new Type[] { type };
                 var gType = typeof(IBaseDTODataType<>).MakeGenericType(types);

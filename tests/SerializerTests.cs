@@ -51,6 +51,10 @@ namespace Tests
             public string Text { get; set; }
         }
 
+        public class EmptyDTO : IBaseDTO
+        {
+        }
+
         public class PriceDTO : IBaseDTO
         {
             [DataMember(Order = 0)]
@@ -88,6 +92,10 @@ namespace Tests
             Assert.Equal("Ann", person.Name);
             Assert.Equal(30, person.Age);
             Assert.Equal("Oslo", person.Address.City);
+
+            var stream = new MemoryStream(Write(new EmptyDTO()));
+            Methods.ToObject(typeof(EmptyDTO), new BinaryReader(stream));
+            Assert.Equal(stream.Length, stream.Position);
         }
 
         [Fact]
@@ -135,6 +143,7 @@ namespace Tests
             Assert.IsType<IBaseDTODataType<PersonDTO>>(dataType);
             Assert.False(SerializeLibrary.TryCreateType(typeof(string), out dataType));
             Assert.Null(dataType);
+            Assert.False(SerializeLibrary.TryCreateType(typeof(IBaseDTO), out dataType));
         }
 
         [Fact]
@@ -168,6 +177,7 @@ namespace Tests
                 for (int i = 0; i < count; i++)
                     Assert.Equal(flags[i], mask[i]);
             }
+            Assert.Throws<EndOfStreamException>(() => handler.ReadMask(new BinaryReader(new MemoryStream())));
         }
 
         [Fact]
