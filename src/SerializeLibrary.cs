@@ -13,7 +13,7 @@ namespace Obravel.Serializer
             // Any concrete type that implements IBaseDTO gets an IBaseDTODataType closed over that
             // exact type; other types, the interface itself and abstract classes among them, return
             // false so other handlers can try.
-            if (type.IsAbstract == false && (type == typeof(IBaseDTO) || type.GetInterfaces().ToList().Contains(typeof(IBaseDTO))))
+            if (type.IsAbstract == false && type.GetInterfaces().ToList().Contains(typeof(IBaseDTO)))
             {
                 var types = new Type[] { type };
                 var gType = typeof(IBaseDTODataType<>).MakeGenericType(types);
