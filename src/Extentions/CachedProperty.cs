@@ -15,7 +15,6 @@ namespace Obravel.Extentions
         }
 
         public PropertyInfo PropertyInfo { get { return propertyInfo; } }
-        public Attribute Attribute { get { return attribute; } }
         public T AttributeT { get { return attribute; } }
 
         public object GetValue(object obj)

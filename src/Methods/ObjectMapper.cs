@@ -33,7 +33,7 @@ namespace Obravel.Serializer.Methods
                 // codes must be unique per type.
                 result.Add(
                     byte.Parse (
-                        ((DataMemberAttribute)prop.Attribute).Name), 
+                        prop.AttributeT.Name), 
                         prop.PropertyInfo.GetValue(data, null)
                     );
             }
