@@ -13,10 +13,9 @@ namespace Obravel.Serializer
             // Any concrete type that implements IBaseDTO gets an IBaseDTODataType closed over that
             // exact type; other types, the interface itself and abstract classes among them, return
             // false so other handlers can try.
-            if (type.IsAbstract == false && type.GetInterfaces().ToList().Contains(typeof(IBaseDTO)))
+            if (type.IsAbstract == false && type.GetInterfaces().Contains(typeof(IBaseDTO)))
             {
-                var types = new Type[] { type };
-                var gType = typeof(IBaseDTODataType<>).MakeGenericType(types);
+                var gType = typeof(IBaseDTODataType<>).MakeGenericType(type);
                 // Activator needs the public parameterless constructor, which the new() constraint
                 // on T makes sure exists.
                 baseDataType = (BaseDataType)Activator.CreateInstance(gType);
