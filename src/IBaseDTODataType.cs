@@ -109,12 +109,12 @@ namespace Obravel.Serializer
         {
             // One extra byte for every 7 flags. For 10 flags: 10/7 = 1, so 2 bytes = 16 bits, with
             // 1 prefix bit, 1 stop bit and 10 flags.
-            var unevenByte = propertyHasValues == null ? 0 : propertyHasValues.Length / 7;
-            var mask = new BitArray((unevenByte + 1) * 8);
+            var extraBytes = propertyHasValues == null ? 0 : propertyHasValues.Length / 7;
+            var mask = new BitArray((extraBytes + 1) * 8);
             var index = 0;
             // Prefix: one set bit per extra byte, then a clear stop bit, so the reader learns the
             // mask size from the leading bits alone.
-            for (int i = 0; i < unevenByte; i++)
+            for (int i = 0; i < extraBytes; i++)
                 mask[index++] = true;
             mask[index++] = false;
             if (propertyHasValues != null)
@@ -124,7 +124,7 @@ namespace Obravel.Serializer
             }
 
 
-            var data = new byte[unevenByte + 1];
+            var data = new byte[extraBytes + 1];
             // BitArray.CopyTo fills each byte from its low bit, so bit 0 of the first byte is the
             // first prefix or stop bit.
             mask.CopyTo(data, 0);
@@ -133,7 +133,7 @@ namespace Obravel.Serializer
         public BitArray ReadMask(BinaryReader reader)
         {
             //read until first byte indications mask size, then read mask.
-            byte unevenByte = 0;
+            byte extraBytes = 0;
             bool ok = true;
             BitArray mask = null;
             int index = 0;
@@ -147,13 +147,13 @@ namespace Obravel.Serializer
                 for (int i = 0; i < bits.Count; i++)
                 {
                     if (bits[i] == true)
-                        unevenByte++;
+                        extraBytes++;
                     else
                     {
                         ok = false;
                         // Sizes the mask to the flag bits left after prefix and stop bit, 7 for
                         // every byte. For 1 extra byte: 16 - 2, giving 14.
-                        mask = new BitArray(7 * (unevenByte + 1));
+                        mask = new BitArray(7 * (extraBytes + 1));
                         i++;
                         for (; i < bits.Count; i++)
                             mask[index++] = bits[i];
@@ -161,17 +161,17 @@ namespace Obravel.Serializer
                     }
                 }
             }
-            if (unevenByte > 0)
+            if (extraBytes > 0)
             {
-                var unEvenBits = new BitArray(reader.ReadBytes(unevenByte + 1 - bytesRead));
+                var extraBits = new BitArray(reader.ReadBytes(extraBytes + 1 - bytesRead));
                 // The extra bytes must exactly fill the rest of the mask; any mismatch means a bad
                 // prefix.
-                if (unEvenBits.Length != mask.Length - index)
-                    throw new Exception(string.Format("Different length, bits.Length={0}, propertyHasValues={1}", unEvenBits.Length, mask.Length - index));
+                if (extraBits.Length != mask.Length - index)
+                    throw new Exception(string.Format("Different length, bits.Length={0}, propertyHasValues={1}", extraBits.Length, mask.Length - index));
                 var bitIndex = 0;
                 for (; index < mask.Length; index++)
                 {
-                    mask[index] = unEvenBits[bitIndex];
+                    mask[index] = extraBits[bitIndex];
                     bitIndex++;
                 }
             }
